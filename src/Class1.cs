@@ -1,0 +1,6 @@
+namespace AltaLio
+{
+	public enum MailFormatList{Text, Html}
+	public enum ScrapeMethodList{GET, POST}
+
+}
