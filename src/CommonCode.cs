@@ -383,7 +383,7 @@ namespace AltaLio
 			}
 			switch (Method)
 			{
-				case (ScrapeMethodList.GET):
+				case (ScrapeMethodList.Get):
 					return DoGetScrape(TheUrl,  PostVals);
 
 				default:
@@ -407,6 +407,29 @@ namespace AltaLio
 			HttpWebRequest WR = (HttpWebRequest)WebRequest.Create (TheUrl);
 			WR.Method = "GET";
 			WR.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.0; Q312461; .NET CLR 1.0.3705)";
+			StreamReader Reader = new StreamReader (WR.GetResponse().GetResponseStream());
+			string strBody = Reader.ReadToEnd();
+			Reader.Close();
+			return strBody;
+		}
+
+		/// <summary>
+		/// the POST scraper - post the values as a form and return the page as a string
+		/// </summary>
+		/// <param name="TheUrl">url of the page to grab</param>
+		/// <param name="PostVals">values posted as the form body - format: a=1&amp;b=2</param>
+		/// <returns>entire page contents as a string</returns>
+		private string DoPostScrape(string TheUrl, string PostVals)
+		{
+			byte[] PostData = System.Text.Encoding.UTF8.GetBytes(PostVals);
+			HttpWebRequest WR = (HttpWebRequest)WebRequest.Create (TheUrl);
+			WR.Method = "POST";
+			WR.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.0; Q312461; .NET CLR 1.0.3705)";
+			WR.ContentType = "application/x-www-form-urlencoded";
+			WR.ContentLength = PostData.Length;
+			Stream PostStream = WR.GetRequestStream();
+			PostStream.Write(PostData, 0, PostData.Length);
+			PostStream.Close();
 			StreamReader Reader = new StreamReader (WR.GetResponse().GetResponseStream());
 			string strBody = Reader.ReadToEnd();
 			Reader.Close();

@@ -690,6 +690,21 @@ namespace AltaLio
 			return (FullURL);
 		}
 
+		private void TranferTo(string URL) 
+		{
+			// The posted form fields travel on the query string. ASP.NET's own hidden fields, such
+			// as __VIEWSTATE, are left out, so the target does not take the request for a postback.
+			string FormVars = "";
+			foreach (string TheField in Context.Request.Form.AllKeys) 
+			{
+				if (!TheField.StartsWith("__")) 
+				{
+					FormVars += "&" + HttpUtility.UrlEncode(TheField) + "=" + HttpUtility.UrlEncode(Context.Request.Form[TheField]);
+				}
+			}
+			Context.Response.Redirect(URL + "?" + FormVars.TrimStart('&'));
+		}
+
 		public void CloakControls() 
 		{
 			// The IDs are looked up from the page down through every naming container. Missing IDs

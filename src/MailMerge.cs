@@ -9,26 +9,6 @@ using System.Web.UI.WebControls;
 using System.IO;
 namespace AltaLio 
 {
-	public enum MailFormatList
-	{
-		Html,
-		Text
-	}
-
-	public enum MailPriorityList
-	{
-		Normal,
-		Low,
-		High
-	}
-
-	public enum ScrapeMethodList
-	{
-		Post,
-		Get
-	}	
-
-	
 	[DefaultProperty("Item"),
 		ToolboxData("<{0}:MailMerge runat=server></{0}:MailMerge>"),
 		ParseChildren(false)]

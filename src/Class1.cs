@@ -1,6 +1,0 @@
-namespace AltaLio
-{
-	public enum MailFormatList{Text, Html}
-	public enum ScrapeMethodList{GET, POST}
-
-}
