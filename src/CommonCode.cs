@@ -294,7 +294,7 @@ namespace AltaLio
 			{
 				string CurPath = Context.Server.MapPath(".");
 				ArrayList PathParts = new ArrayList();
-				PathParts.AddRange(CurPath.Split('\\'));
+				PathParts.AddRange(FixPathStr(CurPath).Split('\\'));
 				while (URLpath.IndexOf("../") == 0)
 				{
 					//URLpath tells us we go back up..

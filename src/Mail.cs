@@ -608,7 +608,7 @@ namespace AltaLio
 			// such as "Subject", therefore replaces [Subject] before the property value can.
 			// Request values come from Request.Params, which covers query string, form, cookies
 			// and server variables.
-			foreach (string TheParam in Context.Request.Params) 
+			foreach (string TheParam in Context.Request.Params.AllKeys) 
 			{
 				TempString = Context.Request.Params[TheParam];
 				if (MailFormat == MailFormatList.Html) 

@@ -271,6 +271,7 @@ namespace AltaLio
 			}
 			else
 			{
+				BodyTextRaw = Body;
 				if(Body.IndexOf("\n") == -1) 
 				{
 					BodyTextRaw = Ccode.URLpathToDiskPath(Body);
@@ -317,7 +318,7 @@ namespace AltaLio
 
 			foreach(DataRow Dr in dt.Rows)
 			{
-				MailMessage MailMessage = new System.Web.Mail.MailMessage();
+				MailMessage = new System.Web.Mail.MailMessage();
 
 				strHeader = Header;
 				strFooter = Footer;
@@ -425,7 +426,7 @@ namespace AltaLio
 				
 				strBody = strHeader + BodyTextRaw + strFooter;
 
-				foreach( string Param in this.Context.Request.Params)
+				foreach( string Param in this.Context.Request.Params.AllKeys)
 				{
 					strValue = this.Context.Request.Params[Param];
 					if(MailFormat == MailFormatList.Html)
