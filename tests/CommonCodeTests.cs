@@ -10,12 +10,13 @@ namespace AltaLio.Tests
 		[Fact]
 		public void FixLinksMakesRelativeLinksAbsoluteAndLeavesOthers()
 		{
-			string Html = "<img src=\"img/a.png\"><a href='page.aspx'>p</a><form action=\"post.aspx\"></form>"
+			string Html = "<img src=\"img/a.png\"><a href='page.aspx'>p</a><form action=\"../post.aspx\"></form><link href=\"/top.css\">"
 				+ "<a href=\"http://other/x\">h</a><a href=\"https://other/y\">s</a><a href=\"mailto:a@b.c\">m</a><a href=\"#top\">t</a>";
-			string Fixed = new CommonCode().FixLinks(Html, "http://host/dir/page.aspx");
-			Assert.Contains("src=\"http://host/dir/img/a.png\"", Fixed);
-			Assert.Contains("href='http://host/dir/page.aspx'", Fixed);
+			string Fixed = new CommonCode().FixLinks(Html, "http://host/dir/sub/page.aspx");
+			Assert.Contains("src=\"http://host/dir/sub/img/a.png\"", Fixed);
+			Assert.Contains("href='http://host/dir/sub/page.aspx'", Fixed);
 			Assert.Contains("action=\"http://host/dir/post.aspx\"", Fixed);
+			Assert.Contains("href=\"http://host/top.css\"", Fixed);
 			Assert.Contains("href=\"http://other/x\"", Fixed);
 			Assert.Contains("href=\"https://other/y\"", Fixed);
 			Assert.Contains("href=\"mailto:a@b.c\"", Fixed);
