@@ -130,7 +130,7 @@ namespace AltaLio.Tests
 		public void R1WrongKeyStaysUnregistered()
 		{
 			Assert.Contains("Registered=False", Site.Open("Reg.aspx"));
-			Assert.Contains(Notice, Site.Mails("R1", 1)[0]);
+			Assert.Contains(Notice, Assert.Single(Site.Mails("R1")));
 		}
 	}
 
