@@ -99,7 +99,6 @@ namespace AltaLio
 							i_Attachments.Add(fa.Path);
 							break;
 						case "AltaLio.MailHeader":
-							this.Context.Response.Write("MailHeader : ");
 							mh = (MailHeader)ctl;
 							i_Headers.Add(mh.Label,mh.Value);
 							break;

@@ -104,6 +104,7 @@ namespace AltaLio.Tests
 		{
 			string Page = Site.Open("Merge.aspx?town=Leeds");
 			Assert.Contains("Counts=3|ann@example.com;bob@example.com;|[]|3,2,1,1", Page);
+			Assert.DoesNotContain("MailHeader : ", Page);
 			string[] Mails = Site.Mails("MM1");
 			Assert.Equal(2, Mails.Length);
 			string Ann = Array.Find(Mails, M => M.Contains("To: <ann@example.com>"));
