@@ -47,7 +47,8 @@ namespace AltaLio
 		{
 			ArrayList URL = new ArrayList();
 			URL.AddRange(i_OriginalURL.Split('/'));
-			if(URL[URL.Count -1].ToString().IndexOf(".") > -1)
+			// The last part is dropped as a page name, unless it is the host of a URL with no path
+			if((i_OriginalURL.IndexOf("//") == -1 || URL.Count > 3) && URL[URL.Count -1].ToString().IndexOf(".") > -1)
 			{
 				URL.RemoveAt(URL.Count -1);
 			}
@@ -125,7 +126,7 @@ namespace AltaLio
 				try
 				{
 					string TheBit = pieces[i].Substring(1,  pieces[i].IndexOf(Quote, 1) - 1);
-					if(TheBit.ToLower().IndexOf ("http://") != 0)
+					if(TheBit.ToLower().IndexOf ("http://") != 0 && TheBit.ToLower().IndexOf ("https://") != 0)
 					{
 						i_TheLink = TheBit;
 						RemapLink ();
@@ -169,9 +170,12 @@ namespace AltaLio
 				try
 				{
 					string TheBit = pieces[i].Substring(1,  pieces[i].IndexOf(Quote, 1) - 1);
+					if(TheBit.ToLower().IndexOf ("http://") != 0 && TheBit.ToLower().IndexOf ("https://") != 0)
+					{
 						i_TheLink = TheBit;
-					RemapLink ();
-					pieces[i] = Quote + i_OriginalURL + "/" + i_TheLink + pieces[i].Substring (pieces[i].IndexOf(Quote, 1));
+						RemapLink ();
+						pieces[i] = Quote + i_OriginalURL + "/" + i_TheLink + pieces[i].Substring (pieces[i].IndexOf(Quote, 1));
+					}
 				}
 				catch 
 				{

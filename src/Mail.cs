@@ -483,18 +483,18 @@ namespace AltaLio
 			{
 				if (Body.IndexOf("\n") == -1) 
 				{
-					Body = Ccode.URLpathToDiskPath(Body);
-					System.IO.FileInfo TheFile = new System.IO.FileInfo(Body);
+					string BodyPath = Ccode.URLpathToDiskPath(Body);
+					System.IO.FileInfo TheFile = new System.IO.FileInfo(BodyPath);
 					if (TheFile.Exists) 
 					{
 						mfTmp = MailFormat;
 						if (mfTmp == MailFormatList.Html) 
 						{
-							Body = Ccode.GetFileContent(Body, true);
+							Body = Ccode.GetFileContent(BodyPath, true);
 						} 
 						else 
 						{
-							Body = Ccode.GetFileContent(Body, false);
+							Body = Ccode.GetFileContent(BodyPath, false);
 						}
 					}
 				}
@@ -668,7 +668,7 @@ namespace AltaLio
 					FullURL += PartUrl;
 					break;
 				case ".":
-					while (PartUrl.Substring(0,3) == "../") 
+					while (PartUrl.StartsWith("../")) 
 					{
 						PageArr.RemoveAt(PageArr.Count - 1);
 						PartUrl = PartUrl.Substring(3);
@@ -863,10 +863,10 @@ namespace AltaLio
 						MailMessage.To = value;
 						break;
 
-					// Setting "replyto" writes the Disposition-Notification-To header. Reading
-					// "replyto" returns the ReplyTo property.
+					// Setting "replyto" writes the Reply-To header. Reading "replyto" returns the
+					// ReplyTo property.
 					case "replyto":
-						MailMessage.Headers["Disposition-Notification-To"] = value;
+						MailMessage.Headers["Reply-To"] = value;
 						break;
 
 					default:
@@ -879,17 +879,7 @@ namespace AltaLio
 		#region send
 		public void Send()
 		{
-			if (InBackGround == true) 
-			{
-				// In background mode the send runs on a new thread, and Send returns before the
-				// mail is sent, the redirect happens, or controls are cloaked.
-				System.Threading.Thread FireAndForget = new System.Threading.Thread(new System.Threading.ThreadStart (this.InternalSend));
-				FireAndForget.Start();
-			}
-			else 
-			{
-				this.InternalSend();
-			}
+			this.InternalSend();
 		}
 
 		private void InternalSend()
@@ -915,7 +905,16 @@ namespace AltaLio
 				// the application.
 				SmtpMail.SmtpServer = SmtpServer;
 			}
-			if (Offline) 
+			if (InBackGround == true) 
+			{
+				// In background mode only the talk with the SMTP server runs on a new thread, and
+				// Send returns before the mail is sent. The message is built, and the redirect and
+				// cloaking done, within the request. A failure on the new thread has no caller to
+				// reach, and would end the whole application, so it is swallowed as in Offline mode.
+				System.Threading.Thread FireAndForget = new System.Threading.Thread(delegate() { try { SmtpMail.Send(MailMessage); } catch {} });
+				FireAndForget.Start();
+			}
+			else if (Offline) 
 			{
 				// In Offline mode any send failure is swallowed, and MsgSent is still set. Without
 				// Offline, a failure throws, and the redirect and cloaking steps do not run.
@@ -976,11 +975,11 @@ namespace AltaLio
 					{
 						if (DisplayPrefix.IndexOf("\n") == -1) 
 						{
-							DisplayPrefix = Ccode.URLpathToDiskPath(DisplayPrefix);
-							System.IO.FileInfo TheFile = new System.IO.FileInfo(DisplayPrefix);
+							string PrefixPath = Ccode.URLpathToDiskPath(DisplayPrefix);
+							System.IO.FileInfo TheFile = new System.IO.FileInfo(PrefixPath);
 							if (TheFile.Exists) 
 							{
-								DisplayPrefix = Ccode.GetFileContent(DisplayPrefix, true);
+								DisplayPrefix = Ccode.GetFileContent(PrefixPath, true);
 							}
 						}
 					}
@@ -988,16 +987,24 @@ namespace AltaLio
 					{
 						if (DisplaySuffix.IndexOf("\n") == -1) 
 						{
-							DisplaySuffix = Ccode.URLpathToDiskPath(DisplaySuffix);
-							System.IO.FileInfo TheFile = new System.IO.FileInfo(DisplaySuffix);
+							string SuffixPath = Ccode.URLpathToDiskPath(DisplaySuffix);
+							System.IO.FileInfo TheFile = new System.IO.FileInfo(SuffixPath);
 							if (TheFile.Exists) 
 							{
-								DisplaySuffix = Ccode.GetFileContent(DisplaySuffix, true);
+								DisplaySuffix = Ccode.GetFileContent(SuffixPath, true);
 							}
 						}
 					}
 					output.Write(DisplayPrefix);
-					output.Write(GetDisplayHtml(MailMessage.Body));
+					// A Text body is text, request values and all, so the page shows it encoded.
+					if (MailMessage.BodyFormat == System.Web.Mail.MailFormat.Text) 
+					{
+						output.Write(HttpUtility.HtmlEncode(GetDisplayHtml(MailMessage.Body)));
+					}
+					else 
+					{
+						output.Write(GetDisplayHtml(MailMessage.Body));
+					}
 					output.Write(DisplaySuffix);
 				}
 			}

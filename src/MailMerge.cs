@@ -273,16 +273,16 @@ namespace AltaLio
 				BodyTextRaw = Body;
 				if(Body.IndexOf("\n") == -1) 
 				{
-					BodyTextRaw = Ccode.URLpathToDiskPath(Body);
-					if(File.Exists(BodyTextRaw))
+					string BodyPath = Ccode.URLpathToDiskPath(Body);
+					if(File.Exists(BodyPath))
 					{
 						switch(MailFormat)
 						{
 							case MailFormatList.Html:
-								BodyTextRaw = Ccode.GetFileContent(BodyTextRaw,true);
+								BodyTextRaw = Ccode.GetFileContent(BodyPath,true);
 								break;
 							case MailFormatList.Text:
-								BodyTextRaw = Ccode.GetFileContent(BodyTextRaw,false);
+								BodyTextRaw = Ccode.GetFileContent(BodyPath,false);
 								break;
 						}
 					}
@@ -299,7 +299,7 @@ namespace AltaLio
 			MailPriorityList mpl;
 			
 
-			switch(DataSource.GetType().ToString())
+			switch(DataSource == null ? "" : DataSource.GetType().ToString())
 			{
 				case "System.Data.DataSet":
 					DataSet ds=(DataSet)DataSource;
@@ -538,7 +538,7 @@ namespace AltaLio
 					case "to":
 						return MailMessage.To;
 					case "replyto":
-						return MailMessage.Headers["Disposition-Notification-To"].ToString();
+						return Convert.ToString(MailMessage.Headers["Reply-To"]);
 				}
 				
 				return "";
@@ -593,7 +593,7 @@ namespace AltaLio
 						MailMessage.To = value;
 						break;
 					case "replyto":
-						MailMessage.Headers["Disposition-Notification-To"] = value;
+						MailMessage.Headers["Reply-To"] = value;
 						break;
 				}							
 			}
@@ -601,16 +601,7 @@ namespace AltaLio
 
 		public void Send()
 		{
-			if(InBackGround)
-			{
-				System.Threading.Thread t;
-				t = new System.Threading.Thread(new System.Threading.ThreadStart(InternalSend));
-				t.Start();
-			}
-			else
-			{
-				InternalSend();
-			}
+			InternalSend();
 		}
 
 		private void InternalSend()
@@ -626,28 +617,43 @@ namespace AltaLio
 				SmtpMail.SmtpServer = SmtpServer;
 			}
 
-			System.Web.Mail.MailMessage TheMail;
-	
-			foreach(object TheMailObject in Pending)
+			// In background mode only this loop runs on a new thread: the messages are built
+			// from the request, and the redirect and cloaking done, within the request. The
+			// SendMail, SendSuccess and SendFailed events and FailedItems then come from that
+			// thread, after Send has returned.
+			System.Threading.ThreadStart SendPending = delegate()
 			{
+				System.Web.Mail.MailMessage TheMail;
+	
+				foreach(object TheMailObject in Pending)
+				{
 				
-				TheMail = (System.Web.Mail.MailMessage)TheMailObject;
-				FireSendMailEvent(TheMail); 
+					TheMail = (System.Web.Mail.MailMessage)TheMailObject;
+					FireSendMailEvent(TheMail); 
 
-				if(!IsRegistered)
-				{
-					TheMail.Body =  Ccode.UnregedString(MailFormat) + TheMail.Body + Ccode.UnregedString(MailFormat);
+					if(!IsRegistered)
+					{
+						TheMail.Body =  Ccode.UnregedString(MailFormat) + TheMail.Body + Ccode.UnregedString(MailFormat);
+					}
+					try
+					{
+						SmtpMail.Send(TheMail);
+						FireSendSuccessEvent(TheMail.To);
+					}
+					catch(Exception Ex)
+					{
+						FireSendFailedEvent(TheMail.To,Ex.InnerException != null ? Ex.InnerException : Ex);
+						AddToStatusArray(FailedItems,TheMail.To);
+					}
 				}
-				try
-				{
-					SmtpMail.Send(TheMail);
-					FireSendSuccessEvent(TheMail.To);
-				}
-				catch(Exception Ex)
-				{
-					FireSendFailedEvent(TheMail.To,Ex.InnerException);
-					AddToStatusArray(FailedItems,TheMail.To);
-				}
+			};
+			if(InBackGround)
+			{
+				new System.Threading.Thread(SendPending).Start();
+			}
+			else
+			{
+				SendPending();
 			}
  
 			if(RedirectURL != "" )
@@ -702,8 +708,9 @@ namespace AltaLio
 			{
 				SmtpMail.Send(TheMail);
 			}
-			catch
+			catch(Exception Ex)
 			{
+				FireSendFailedEvent(TheMail.To,Ex.InnerException != null ? Ex.InnerException : Ex);
 				AddToStatusArray(FailedItems,TheMail.To);
 			}
 

@@ -47,6 +47,7 @@ namespace AltaLio.Tests
 			Assert.Contains("part file for M2 relative", Assert.Single(Site.Mails("M2 relative")));
 			Assert.Contains("root file", Assert.Single(Site.Mails("M2 root")));
 			Assert.Contains("root file", Assert.Single(Site.Mails("M2 up")));
+			Assert.Contains("</p>/sub<p>", Assert.Single(Site.Mails("M2 folder")));
 		}
 
 		[Fact]
@@ -71,8 +72,10 @@ namespace AltaLio.Tests
 		[Fact]
 		public void M5AfterSending()
 		{
-			string Page = Site.Open("After.aspx");
-			Assert.Contains("root file\n<p>shown</p>[end]", Page);
+			string Page = Site.Open("After.aspx?q=" + Uri.EscapeDataString("<b>x</b>"));
+			Assert.Contains("root file\n<p>shown</p>sub", Page);
+			Assert.Contains("&lt;b&gt;x&lt;/b&gt;", Page);
+			Assert.DoesNotContain("<b>x</b>", Page);
 			Assert.DoesNotContain("first label", Page);
 			Assert.DoesNotContain("second label", Page);
 			Assert.Contains("third label", Page);
@@ -95,8 +98,14 @@ namespace AltaLio.Tests
 			string Mail = Assert.Single(Site.Mails("M6 changed"));
 			Assert.Contains("one red big", Mail);
 			Assert.Contains("X-Code: yes", Mail);
+			Assert.Contains("Reply-To: back@example.com", Mail);
+			Assert.DoesNotContain("Disposition-Notification-To", Mail);
 			Assert.Empty(Site.Mails("M6 offline"));
 			Assert.Single(Site.Mails("M6 background", 1));
+			// The host outlived the failed background send; the redirect stays with the request.
+			Site.Open("Redirect.aspx?bg=1", "First=a&Second=b");
+			Assert.EndsWith("Target.aspx", Site.Location);
+			Assert.Single(Site.Mails("M6 redirect", 1));
 		}
 
 		[Fact]
@@ -113,18 +122,24 @@ namespace AltaLio.Tests
 			Assert.Contains("filename=\"Root.txt\"", Ann);
 			Assert.Contains(Notice, Ann);
 			Assert.Contains("Dear Bob of Leeds", Array.Find(Mails, M => M.Contains("To: <bob@example.com>")));
-			Assert.Contains("To: <cy@example.com>", Assert.Single(Site.Mails("MM1 set")));
+			string FromSet = Assert.Single(Site.Mails("MM1 set"));
+			Assert.Contains("To: <cy@example.com>", FromSet);
+			Assert.Contains("</p>sub<p>", FromSet);
+			Site.Open("MergeBack.aspx");
+			Assert.EndsWith("Target.aspx", Site.Location);
+			Assert.Single(Site.Mails("MM1 background", 1));
 		}
 
 		[Fact]
 		public void MM2MergeFromCode()
 		{
-			Assert.Contains("Last=two@example.com;", Site.Open("MergeCode.aspx"));
+			Assert.Contains("Last=two@example.com;Reply=;", Site.Open("MergeCode.aspx"));
 			Assert.Empty(Site.Mails("MM2"));
 			string Mail = Assert.Single(Site.Mails("MM2 last"));
 			Assert.Contains("To: <two@example.com>", Mail);
 			Assert.Contains("part file for MM2", Mail);
 			Assert.Contains("filename=\"Root.txt\"", Mail);
+			Assert.Contains("Reply-To: back@example.com", Mail);
 		}
 
 		[Fact]

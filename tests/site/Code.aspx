@@ -6,7 +6,7 @@ void Page_PreRender(object sender, EventArgs e)
 	System.Data.DataTable T = new System.Data.DataTable();
 	T.Columns.Add("Colour"); T.Columns.Add("Size"); T.Rows.Add("red", "big");
 	C.AddBodyItem("Item", "one"); C.AddBodyItems(T.Rows[0]); C.AddHeader("X-Code", "yes");
-	C.MakeMessages(); C["subject"] = C["subject"] + " changed"; C.Send();
+	C.MakeMessages(); C["subject"] = C["subject"] + " changed"; C["replyto"] = "back@example.com"; C.Send();
 }
 void Auth(object sender, AltaLio.SendMailEventArgs e)
 {
@@ -20,5 +20,7 @@ end" />
 	Recipient="to@example.com" Subject="M6 offline" Body="x
 y" />
 <al:Mail runat="server" InBackGround="true" WaitForPostBack="false" SmtpServer="127.0.0.1" SmtpPort="2626" From="site@example.com" Recipient="to@example.com" Subject="M6 background" Body="x
+y" />
+<al:Mail runat="server" InBackGround="true" WaitForPostBack="false" SmtpServer="127.0.0.1" SmtpPort="1" From="site@example.com" Recipient="to@example.com" Subject="M6 lost" Body="x
 y" />
 Done

@@ -23,6 +23,5 @@ void Lost(object sender, AltaLio.SendFailedEventArgs e) { Bad += "[" + e.Email +
 	<al:BodyItem runat="server" Label="Item" Value="merged" /><al:MailHeader runat="server" Label="X-Merge" Value="yes" />
 	<al:FileAttachment runat="server" Path="Root.txt" />
 </al:MailMerge>
-<al:MailMerge id="N" runat="server" WaitForPostBack="false" SmtpServer="127.0.0.1" SmtpPort="2626" From="site@example.com" DataMember="People" RecipientSource="Email" Subject="MM1 set" Body="from
-a set" />
+<al:MailMerge id="N" runat="server" WaitForPostBack="false" SmtpServer="127.0.0.1" SmtpPort="2626" From="site@example.com" DataMember="People" RecipientSource="Email" Subject="MM1 set" Body="sub" />
 Counts=<%= Made %>|<%= Good %>|<%= Bad %>|<%= M.MessageCount %>,<%= M.SentCount %>,<%= M.FailedCount %>,<%= M.FailedItems.Count %>
