@@ -446,16 +446,11 @@ namespace AltaLio
 				MailMessage.Bcc = Bcc;
 			}
 
-			String FullURL;
-			String ScrapedBody;
-			MailFormatList mfTmp = MailFormat;
-			if (mfTmp == MailFormatList.Html) MailMessage.BodyFormat = System.Web.Mail.MailFormat.Html;
+			if (MailFormat == MailFormatList.Html) MailMessage.BodyFormat = System.Web.Mail.MailFormat.Html;
 			else MailMessage.BodyFormat = System.Web.Mail.MailFormat.Text;
 
 			
-			MailPriorityList mpTmp = MailPriority;
-			
-			switch(mpTmp) 
+			switch(MailPriority) 
 			{
 				case MailPriorityList.Low:
 						MailMessage.Priority = System.Web.Mail.MailPriority.Low;
@@ -475,9 +470,8 @@ namespace AltaLio
 			// given.
 			if (Body.ToLower().IndexOf("http") == 0) 
 			{	// load it from a url
-				FullURL = Body;
-				ScrapedBody = Ccode.ScreenScrape(Body, ScrapeMethod, ScrapeParams);
-				Body = Ccode.FixLinks(ScrapedBody, FullURL);
+				string ScrapedBody = Ccode.ScreenScrape(Body, ScrapeMethod, ScrapeParams);
+				Body = Ccode.FixLinks(ScrapedBody, Body);
 			} 
 			else 
 			{
@@ -487,8 +481,7 @@ namespace AltaLio
 					System.IO.FileInfo TheFile = new System.IO.FileInfo(BodyPath);
 					if (TheFile.Exists) 
 					{
-						mfTmp = MailFormat;
-						if (mfTmp == MailFormatList.Html) 
+						if (MailFormat == MailFormatList.Html) 
 						{
 							Body = Ccode.GetFileContent(BodyPath, true);
 						} 
@@ -969,7 +962,7 @@ namespace AltaLio
 			if (IsInPage())
 			{
 				//Render the messages
-				if (((DisplayBody == true) & (MsgSent == true)))
+				if (DisplayBody == true && MsgSent == true)
 				{
 					if (DisplayPrefix.Trim() != "") 
 					{
@@ -1021,7 +1014,7 @@ namespace AltaLio
 			string LowerCaseHTML = RawHtml.ToLower();
 			// The body is only extracted when both "<body" and "</body" are present. Otherwise the
 			// message body is rendered unchanged.
-			if (((LowerCaseHTML.IndexOf("<body") > -1) && (LowerCaseHTML.IndexOf("</body") > -1)))
+			if (LowerCaseHTML.IndexOf("<body") > -1 && LowerCaseHTML.IndexOf("</body") > -1)
 			{
 				string HttpToDisplay = RawHtml.Substring(0, LowerCaseHTML.IndexOf("</body"));
 				HttpToDisplay = HttpToDisplay.Substring(LowerCaseHTML.IndexOf("<body"));
