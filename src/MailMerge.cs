@@ -261,12 +261,8 @@ namespace AltaLio
 
 			if(Body.ToLower().IndexOf("http") == 0)
 			{
-				string OriginalBody;
-				string BodyText;
-
-				OriginalBody = Body;
-				BodyText = Ccode.ScreenScrape(Body,ScrapeMethod,ScrapeParams);
-				BodyTextRaw = Ccode.FixLinks(BodyText,OriginalBody);
+				string BodyText = Ccode.ScreenScrape(Body,ScrapeMethod,ScrapeParams);
+				BodyTextRaw = Ccode.FixLinks(BodyText,Body);
 			}
 			else
 			{
@@ -290,14 +286,9 @@ namespace AltaLio
 			}
 			Pending.Clear();
 
-			string strHeader;
-			string strFooter;
 			string strBody;
 			string strValue="";
 			DataTable dt=null;
-
-			MailPriorityList mpl;
-			
 
 			switch(DataSource == null ? "" : DataSource.GetType().ToString())
 			{
@@ -319,10 +310,6 @@ namespace AltaLio
 			{
 				MailMessage = new System.Web.Mail.MailMessage();
 
-				strHeader = Header;
-				strFooter = Footer;
-				strBody = BodyTextRaw;
-			
 				// Format
 
 				switch(MailFormat)
@@ -337,8 +324,7 @@ namespace AltaLio
 
 				// Priority
 
-				mpl = MailPriority;
-				switch(mpl)
+				switch(MailPriority)
 				{
 					case MailPriorityList.High:
 						MailMessage.Priority = System.Web.Mail.MailPriority.High;
@@ -423,7 +409,7 @@ namespace AltaLio
 				MailMessage.To = Dr[RecipientSource].ToString();
 				MailMessage.Subject = Subject;
 				
-				strBody = strHeader + BodyTextRaw + strFooter;
+				strBody = Header + BodyTextRaw + Footer;
 
 				foreach( string Param in this.Context.Request.Params.AllKeys)
 				{
@@ -623,12 +609,8 @@ namespace AltaLio
 			// thread, after Send has returned.
 			System.Threading.ThreadStart SendPending = delegate()
 			{
-				System.Web.Mail.MailMessage TheMail;
-	
-				foreach(object TheMailObject in Pending)
+				foreach(System.Web.Mail.MailMessage TheMail in Pending)
 				{
-				
-					TheMail = (System.Web.Mail.MailMessage)TheMailObject;
 					FireSendMailEvent(TheMail); 
 
 					if(!IsRegistered)
@@ -697,8 +679,7 @@ namespace AltaLio
 				MakeMessages();
 			}
 			SmtpMail.SmtpServer = SmtpServer;
-			System.Web.Mail.MailMessage TheMail;
-			TheMail = (System.Web.Mail.MailMessage)Pending[Index];
+			System.Web.Mail.MailMessage TheMail = (System.Web.Mail.MailMessage)Pending[Index];
 			
 			if(!IsRegistered)
 			{
@@ -1134,7 +1115,7 @@ namespace AltaLio
 		}
 		private bool IsInPage()
 		{
-			return(!(this.Context == null));
+			return(this.Context != null);
 		}
 
 		private void cleanProps()
