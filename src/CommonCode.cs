@@ -24,7 +24,7 @@ namespace AltaLio
 		{
 			switch(MailFormat)
 			{
-				case (MailFormatList.Html):
+				case MailFormatList.Html:
 					return "<p><font face=\"Arial, Helvetica, sans-serif\">This message was sent using an evaluation copy of <a href=\"http://www.mailcontrols.example\">NorvaTor Mail Controls For .NET<a></font></p>";
 
 				default:
@@ -235,8 +235,7 @@ namespace AltaLio
 			if (URLpath == "")	return "";
 
 			// IS IT A FILE:/// PATH?
-			string TempString = URLpath.ToLower();
-			if (TempString.IndexOf("file:") == 0)
+			if (URLpath.ToLower().IndexOf("file:") == 0)
 			{
 				// PATH OF FORM: /foldername/filename.ext or file:///c|/foldername/filename.ext
 				URLpath = URLpath.Substring(5);				// strip off 'file:'
@@ -387,7 +386,7 @@ namespace AltaLio
 			}
 			switch (Method)
 			{
-				case (ScrapeMethodList.Get):
+				case ScrapeMethodList.Get:
 					return DoGetScrape(TheUrl,  PostVals);
 
 				default:
